@@ -545,7 +545,7 @@ public class TogglePill : FloatForm
     /// A 40 x 22 track with an 18 px knob. The knob sits at x + 2 when off and x + 20 when on,
     /// leaving 2 px of margin on either side.
     /// </summary>
-    static void Switch(Graphics g, float x, float y, bool on)
+    internal static void Switch(Graphics g, float x, float y, bool on)
     {
         RectangleF r = new RectangleF(x, y, 40, 22);
         using (GraphicsPath p = PanelPill.Round(r, 11))
@@ -984,7 +984,7 @@ public class TogglePill : FloatForm
     /// A small status chip, green with one label when on and grey with another when off. The fill
     /// uses alpha 46 and the rim alpha 150, both tinted with the same colour.
     /// </summary>
-    static void DrawChipLike(Graphics g, RectangleF chip, bool on, Font font, StringFormat centre)
+    internal static void DrawChipLike(Graphics g, RectangleF chip, bool on, Font font, StringFormat centre)
     {
         Color tone = on ? Color.FromArgb(255, 70, 205, 125) : Color.FromArgb(255, 150, 156, 170);
         using (GraphicsPath p = PanelPill.Round(chip, 10))
@@ -1530,7 +1530,7 @@ public class TogglePill : FloatForm
     /// nothing. The band is max(28, width / 6) wide and starts fully left of r. For a 340 px rect,
     /// bw = 56, and at p = 0.5 it sits at r.Left + 142.
     /// </summary>
-    static void DemoBand(Graphics g, Rectangle r, Color accent, double p, double a)
+    internal static void DemoBand(Graphics g, Rectangle r, Color accent, double p, double a)
     {
         // Flash line passes along the frame
         if (p <= 0 || p >= 1 || a <= 0) return;
@@ -1549,7 +1549,7 @@ public class TogglePill : FloatForm
         }
         g.Restore(saved);
     }
-    static void DemoSubtitle(Graphics g, Rectangle r, int alpha)
+    internal static void DemoSubtitle(Graphics g, Rectangle r, int alpha)
     {
         using (GraphicsPath p = PanelPill.Round(r, 7))
         using (SolidBrush b = new SolidBrush(Color.FromArgb(alpha * 190 / 255, 6, 6, 8))) g.FillPath(b, p);
@@ -1943,12 +1943,12 @@ public class TogglePill : FloatForm
     /// <summary>
     /// Card headings, indexed by row 0 to 7 in the same order as the labels in Draw.
     /// </summary>
-    private static readonly string[] Titles = { "โหมดอ่านเนื้อเรื่อง (ซับล่าง)", "โหมดออโต้ (ทั่วทั้งจอ)", "โหมดกำหนดเอง", "ไม่แสดงชื่อตัวละคร", "รอซับขึ้นครบก่อนแปล", "แปลด้วย AI (API)", "แปลเกมด้วย Google Lens", "ประวัติคำแปล" };
+    internal static readonly string[] Titles = { "โหมดอ่านเนื้อเรื่อง (ซับล่าง)", "โหมดออโต้ (ทั่วทั้งจอ)", "โหมดกำหนดเอง", "ไม่แสดงชื่อตัวละคร", "รอซับขึ้นครบก่อนแปล", "แปลด้วย AI (API)", "แปลเกมด้วย Google Lens", "ประวัติคำแปล" };
     /// <summary>
     /// Short row notes by row index. Only index 5 is read, as the AI row's note when AiNote is
     /// empty.
     /// </summary>
-    private static readonly string[] Notes = { "จับแถวล่างของจอ", "จับทั้งหน้าจอ", "จับเฉพาะกรอบที่ลากไว้", "แสดงเฉพาะบทสนทนา", "รอข้อความจบก่อนแปล", "ใช้คีย์ของท่านเอง", "ลากกรอบซับ พื้นหลังขยับก็แปลได้" };
+    internal static readonly string[] Notes = { "จับแถวล่างของจอ", "จับทั้งหน้าจอ", "จับเฉพาะกรอบที่ลากไว้", "แสดงเฉพาะบทสนทนา", "รอข้อความจบก่อนแปล", "ใช้คีย์ของท่านเอง", "ลากกรอบซับ พื้นหลังขยับก็แปลได้" };
     private static readonly string[][] Good =
     {
         new string[] { "โฟกัสแถบล่างเต็มความกว้างจอ ซ้ายสุดถึงขวาสุด", "จำตำแหน่งที่ซับขึ้นบ่อยเป็นหลัก เจอซับเร็วมาก" },
