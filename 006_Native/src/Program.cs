@@ -12,7 +12,7 @@ public static class Program
     public static void Main()
     {
         Native.Dpi.SetProcessDPIAware();
-        string here = AppDomain.CurrentDomain.BaseDirectory;
+        string here = Path.GetDirectoryName(typeof(Program).Assembly.Location);
         SentenceLibrary.Load(Path.Combine(here, "library.tsv"));
         ThaiOcr.Init(Path.Combine(here, "Tesseract"));
         Application.Run(new MiniBar());

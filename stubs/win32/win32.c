@@ -386,14 +386,18 @@ BOOL PrintWindow(void *hwnd, void *hdc, uint32_t flags)
     static int (*from_scan0)(int, int, int, int, unsigned char *, void **);
     static int (*draw)(void *, void *, int, int);
     static int (*dispose)(void *);
+    static int (*release_dc)(void *, void *);
+    static int (*get_dc)(void *, void **);
     if (!from_scan0) {
         void *gdip = dlopen("libgdiplus.so.0", RTLD_NOW);
         if (!gdip) return 0;
+        release_dc = (int (*)(void *, void *))dlsym(gdip, "GdipReleaseDC");
+        get_dc = (int (*)(void *, void **))dlsym(gdip, "GdipGetDC");
         dispose = (int (*)(void *))dlsym(gdip, "GdipDisposeImage");
         draw = (int (*)(void *, void *, int, int))dlsym(gdip, "GdipDrawImageI");
         from_scan0 = (int (*)(int, int, int, int, unsigned char *, void **))dlsym(gdip, "GdipCreateBitmapFromScan0");
     }
-    if (!from_scan0 || !draw || !dispose || !enter()) return 0;
+    if (!from_scan0 || !draw || !dispose || !release_dc || !get_dc || !enter()) return 0;
     XWindowAttributes wa;
     XImage *image = NULL;
     Window w = win(hwnd);
@@ -406,9 +410,17 @@ BOOL PrintWindow(void *hwnd, void *hdc, uint32_t flags)
     BOOL ok = 0;
     if (image->bits_per_pixel == 32) {
         void *bitmap = NULL;
-        /* 0x22009 is PixelFormat32bppRGB: blue, green, red and an unused byte, as X stores them. */
-        if (from_scan0(image->width, image->height, image->bytes_per_line, 0x22009, (unsigned char *)image->data, &bitmap) == 0) {
+        /* X stores blue, green, red and an unused byte; with that byte made opaque the rows are
+         * PixelFormat32bppARGB (0x26200A). */
+        for (int y = 0; y < image->height; y++)
+            for (int x = 0; x < image->width; x++) image->data[y * image->bytes_per_line + x * 4 + 3] = (char)0xFF;
+        if (from_scan0(image->width, image->height, image->bytes_per_line, 0x26200A, (unsigned char *)image->data, &bitmap) == 0) {
+            /* The Graphics is busy while its HDC is out: it is let go for the drawing and
+             * taken again, so the caller's ReleaseHdc still finds it out. */
+            void *again;
+            release_dc(hdc, hdc);
             ok = draw(hdc, bitmap, 0, 0) == 0;
+            get_dc(hdc, &again);
             dispose(bitmap);
         }
     }
