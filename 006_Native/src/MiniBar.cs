@@ -14,10 +14,10 @@ using System.Windows.Forms;
 
 public class MiniBar : Form
 {
-    public readonly VolumeHost Host = new VolumeHost();
-    public readonly BandFrame Band = new BandFrame();
-    public readonly ResizeNote Note = new ResizeNote();
-    public ModeHint Hint;
+    readonly VolumeHost Host = new VolumeHost();
+    readonly BandFrame Band = new BandFrame();
+    readonly ResizeNote Note = new ResizeNote();
+    ModeHint Hint;
     readonly RoundButton start, play, volume;
     readonly Label line;
     readonly System.Windows.Forms.Timer watch;
@@ -41,9 +41,9 @@ public class MiniBar : Form
         ClientSize = new Size(440, 112);
         Location = new Point(Screen.PrimaryScreen.WorkingArea.Left + 40, Screen.PrimaryScreen.WorkingArea.Top + 40);
 
-        start = Button("โหมด", "Frame");
-        play = Button("อ่าน", "Play");
-        volume = Button("เสียง", "Megaphone");
+        start = MakeButton("โหมด", "Frame");
+        play = MakeButton("อ่าน", "Play");
+        volume = MakeButton("เสียง", "Megaphone");
         play.Click += (s, e) => SetReading(!reading);
         FlowLayoutPanel row = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 46, Padding = new Padding(4), BackColor = BackColor };
         row.Controls.AddRange(new Control[] { start, play, volume });
@@ -64,7 +64,7 @@ public class MiniBar : Form
         watch.Tick += (s, e) => Tick();
     }
 
-    static RoundButton Button(string text, string glyph)
+    static RoundButton MakeButton(string text, string glyph)
     {
         return new RoundButton { Text = text, Glyph = glyph, AutoSize = true, Height = 34, Margin = new Padding(4),
             BackColor = Color.FromArgb(38, 38, 44), ForeColor = Color.White, BorderColor = Color.FromArgb(70, 72, 80), Radius = 14 };
@@ -80,7 +80,7 @@ public class MiniBar : Form
         watch.Start();
     }
 
-    public void SetReading(bool on)
+    void SetReading(bool on)
     {
         reading = on;
         play.Glyph = on ? "Stop" : "Play";
@@ -97,7 +97,7 @@ public class MiniBar : Form
     /// <summary>
     /// The story band on the screen: from its top down to the bottom, less the band's insets.
     /// </summary>
-    public Rectangle StoryArea
+    Rectangle StoryArea
     {
         get
         {
@@ -131,7 +131,7 @@ public class MiniBar : Form
 
     static void Say(string what) { Console.WriteLine(what); }
 
-    public void Tick()
+    void Tick()
     {
         bool gone = !Visible || WindowState == FormWindowState.Minimized;
         Host.Work = Screen.FromControl(this).WorkingArea;
@@ -186,7 +186,7 @@ public class MiniBar : Form
     /// Captures, cleans and reads the area, drops OS clutter and puts each line through the
     /// library, the English line itself standing where the library has none.
     /// </summary>
-    public static string Read(Rectangle area, IntPtr[] overlays)
+    static string Read(Rectangle area, IntPtr[] overlays)
     {
         List<string> lines = new List<string>();
         using (Bitmap shot = RecordingCapture.Capture(area, overlays))

@@ -75,7 +75,7 @@ static void open_display(void)
     pthread_mutexattr_settype(&a, PTHREAD_MUTEX_RECURSIVE);
     pthread_mutex_init(&lock, &a);
     dpy = XOpenDisplay(NULL);
-    if (dpy) { root = DefaultRootWindow(dpy); previous = XSetErrorHandler(on_error); }
+    if (dpy) root = DefaultRootWindow(dpy);
 }
 
 /* Every call runs between enter and leave, which hold the lock and clear the error flag. */
@@ -84,6 +84,9 @@ static int enter(void)
     pthread_once(&once, open_display);
     if (!dpy) return 0;
     pthread_mutex_lock(&lock);
+    /* Mono installs its own handler when its windowing starts; ours goes back in front of it. */
+    int (*current)(Display *, XErrorEvent *) = XSetErrorHandler(on_error);
+    if (current != on_error) previous = current;
     failed = 0;
     return 1;
 }
@@ -312,7 +315,7 @@ void *GetWindow(void *hwnd, uint32_t command)
 
 /* Only -20, the extended style: WS_EX_TOPMOST from _NET_WM_STATE_ABOVE, WS_EX_TRANSPARENT from an
  * empty input shape. */
-int32_t GetWindowLongW(void *hwnd, int index)
+int32_t GetWindowLong(void *hwnd, int index)
 {
     if (index != -20 || !enter()) return 0;
     Window w = win(hwnd);
@@ -324,7 +327,6 @@ int32_t GetWindowLongW(void *hwnd, int index)
     leave();
     return style;
 }
-int32_t GetWindowLong(void *hwnd, int index) { return GetWindowLongW(hwnd, index); }
 
 static void set_above(Window w, int on)
 {
@@ -344,9 +346,9 @@ static void set_above(Window w, int on)
 /* Only -20. WS_EX_TRANSPARENT empties the input shape of the window and its top-level, so clicks
  * fall through to what lies below; clearing it gives them back their whole shape. WS_EX_TOPMOST
  * sets _NET_WM_STATE_ABOVE. Answers the style it had. */
-int32_t SetWindowLongW(void *hwnd, int index, int32_t value)
+int32_t SetWindowLong(void *hwnd, int index, int32_t value)
 {
-    int32_t was = GetWindowLongW(hwnd, index);
+    int32_t was = GetWindowLong(hwnd, index);
     if (index != -20 || !enter()) return 0;
     Window w = win(hwnd), t = top_level(w);
     Window both[2] = { w, t };
@@ -359,7 +361,6 @@ int32_t SetWindowLongW(void *hwnd, int index, int32_t value)
     leave();
     return was;
 }
-int32_t SetWindowLong(void *hwnd, int index, int32_t value) { return SetWindowLongW(hwnd, index, value); }
 
 /* HWND_TOPMOST (-1) raises the top-level and keeps _NET_WM_STATE_ABOVE on it; HWND_NOTOPMOST (-2)
  * takes that off. Flags 1 (no size) and 2 (no move) leave the geometry as it is. */
