@@ -22,16 +22,17 @@ public class ThaiOcrTests
             {
                 g.Clear(Color.White);
                 g.TextRenderingHint = TextRenderingHint.AntiAliasGridFit;
-                g.DrawString("สวัสดีครับ Hello world 14:05", font, Brushes.Black, 10, 14);
+                g.DrawString("สวัสดีครับ Hello world 14:05 »»", font, Brushes.Black, 10, 14);
             }
             Assert.Empty(ThaiOcr.Read(picture).Lines);
 
             Assert.Equal("", ThaiOcr.Init(Path.Combine(Path.GetDirectoryName(typeof(ThaiOcr).Assembly.Location), "Tesseract")));
             ThaiLine line = Assert.Single(ThaiOcr.Read(picture).Lines);
-            // The time is cleaned from the text; the words keep every token, in the picture's own
+            // The time and the guillemets are cleaned from the text; the words keep every token, in the picture's own
             // pixels although a crop under 70 px is read doubled.
             Assert.Equal("สวัสดีครับ Hello world", line.Text);
             Assert.Contains(line.Words, w => w.Text == "Hello");
+            Assert.Contains(line.Words, w => w.Text.Contains("»"));
             foreach (ThaiWord w in line.Words)
             {
                 Assert.InRange(w.BoundingRect.X, 0, picture.Width);

@@ -5,6 +5,7 @@
  */
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 public abstract class FadeForm : FloatForm
@@ -34,6 +35,21 @@ public abstract class FadeForm : FloatForm
     }
 
     protected abstract Bitmap Picture();
+
+    /// <summary>
+    /// Starts a picture: clears it and draws the dark rounded surface with its thin rim.
+    /// </summary>
+    protected static void Back(Graphics g, int width, int height, float radius)
+    {
+        g.Clear(Color.Transparent);
+        g.SmoothingMode = SmoothingMode.AntiAlias;
+        g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
+        using (GraphicsPath p = PanelPill.Round(new RectangleF(0.5f, 0.5f, width - 1, height - 1), radius))
+        {
+            using (SolidBrush fill = new SolidBrush(Color.FromArgb(255, 16, 16, 18))) g.FillPath(fill, p);
+            using (Pen edge = new Pen(Color.FromArgb(255, 70, 72, 80), 1)) g.DrawPath(edge, p);
+        }
+    }
 
     protected void Render() { using (Bitmap b = Picture()) Present(b, at.X, at.Y, alpha); }
 

@@ -51,14 +51,7 @@ public class HintCard : FadeForm
         using (StringFormat sfC = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center, FormatFlags = StringFormatFlags.NoWrap })
         using (SolidBrush grey = new SolidBrush(Color.FromArgb(255, 160, 164, 176)))
         {
-            g.Clear(Color.Transparent);
-            g.SmoothingMode = SmoothingMode.AntiAlias;
-            g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
-            using (GraphicsPath p = PanelPill.Round(new RectangleF(0.5f, 0.5f, CardWidth - 1, CardHeight - 1), 16))
-            {
-                using (SolidBrush fill = new SolidBrush(Color.FromArgb(255, 14, 14, 16))) g.FillPath(fill, p);
-                using (Pen edge = new Pen(Color.FromArgb(255, 70, 72, 80), 1)) g.DrawPath(edge, p);
-            }
+            Back(g, CardWidth, CardHeight, 16);
             float left = 14, right = CardWidth - 14;
             if (CatBytes != null)
             {

@@ -36,14 +36,7 @@ public class VolumePill : FadeForm
         using (Font small = new Font("Leelawadee UI", 9f, FontStyle.Bold, GraphicsUnit.Point))
         using (StringFormat sf = new StringFormat { Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Center, FormatFlags = StringFormatFlags.NoWrap })
         {
-            g.Clear(Color.Transparent);
-            g.SmoothingMode = SmoothingMode.AntiAlias;
-            g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
-            using (GraphicsPath p = PanelPill.Round(new RectangleF(0.5f, 0.5f, W - 1, Total - 1), 20))
-            {
-                using (SolidBrush fill = new SolidBrush(Color.FromArgb(255, 16, 16, 18))) g.FillPath(fill, p);
-                using (Pen edge = new Pen(Color.FromArgb(255, 70, 72, 80), 1)) g.DrawPath(edge, p);
-            }
+            Back(g, W, Total, 20);
             bool muted = Value <= 0.001;
             Speaker(g, speaker, muted ? Color.FromArgb(255, 255, 107, 107) : Color.White, muted ? -1 : Value < 0.5 ? 1 : 2);
             float cy = speaker.Top + speaker.Height / 2f;
