@@ -13,7 +13,7 @@ public class StartTests
         start.SetApartmentState(ApartmentState.STA);
         start.Start();
         MiniBar bar = null;
-        Assert.True(Desk.Until(() => (bar = Application.OpenForms.OfType<MiniBar>().FirstOrDefault()) != null && bar.Visible));
+        Assert.True(Desk.Until(() => (bar = Application.OpenForms.OfType<MiniBar>().FirstOrDefault()) != null && bar.Visible), "the bar shows");
 
         // A game line of library.tsv, white on dark, inside the story band at the screen's bottom.
         Rectangle s = Desk.Screen;
@@ -28,7 +28,7 @@ public class StartTests
         Rectangle at = Desk.On(bar, () => play.RectangleToScreen(play.ClientRectangle));
         Desk.Xdo("mousemove " + (at.Left + at.Width / 2) + " " + (at.Top + at.Height / 2) + " click 1");
         Label line = Desk.On(bar, () => bar.Controls.OfType<Label>().First());
-        Assert.True(Desk.Until(() => Desk.On(line, () => line.Text) == "ไปไหนมา", 10000));
+        Assert.True(Desk.Until(() => Desk.On(line, () => line.Text) == "ไปไหนมา", 10000), "the bar shows " + Desk.On(line, () => line.Text));
         Desk.Close(game);
         Desk.Close(bar);
     }

@@ -68,8 +68,8 @@ public class FloatForm : Form
         if (old != null) old.Dispose();
         Bounds = new Rectangle(x, y, bitmap.Width, bitmap.Height);
         SetAlpha(alpha);
-        Invalidate();
-        if (Visible) Update();
+        // Drawn straight onto a shown window; a hidden one paints it when it shows.
+        if (Visible) using (Graphics g = CreateGraphics()) g.DrawImageUnscaled(picture, 0, 0);
     }
 
     public void SetAlpha(byte alpha) { Opacity = alpha / 255.0; }

@@ -80,6 +80,17 @@ public class MiniBar : Form
         watch.Start();
     }
 
+    /// <summary>
+    /// A closed bar stops reading and leaves the floating windows shut.
+    /// </summary>
+    protected override void OnFormClosed(FormClosedEventArgs e)
+    {
+        watch.Stop();
+        reading = false;
+        Host.Suspended = true;
+        base.OnFormClosed(e);
+    }
+
     void SetReading(bool on)
     {
         reading = on;
@@ -209,7 +220,7 @@ public class MiniBar : Form
             string text;
             try { text = Read(job.Item1, job.Item2); }
             catch (Exception e) { text = ""; Console.Error.WriteLine("read: " + e.Message); }
-            if (text.Length == 0 || text == lastLine) continue;
+            if (text.Length == 0 || text == lastLine || IsDisposed) continue;
             lastLine = text;
             Say(text);
             BeginInvoke((Action)(() => line.Text = text));
