@@ -41,7 +41,14 @@ static class Desk
         return f;
     }
 
-    public static void Close(Form f) { On(f, () => f.Close()); }
+    /// <summary>
+    /// Moves the pointer to a corner no window takes. Mono's pointer query, which the program's
+    /// hosts make every 15 ms, loops for ever on a window destroyed under the pointer while it
+    /// looks, so a window is closed or killed only with the pointer off it.
+    /// </summary>
+    public static void Away() { Xdo("mousemove 1279 0"); }
+
+    public static void Close(Form f) { Away(); On(f, () => f.Close()); }
 
     public static void Xdo(string args)
     {
@@ -63,9 +70,31 @@ static class Desk
     public static bool Until(Func<bool> done, int ms = 5000)
     {
         var watch = Stopwatch.StartNew();
-        while (watch.ElapsedMilliseconds < ms) { if (done()) return true; Thread.Sleep(20); }
+        // Application.OpenForms is shared with the program's UI threads, so a look at it may
+        // meet it mid-change: that look is taken again.
+        while (watch.ElapsedMilliseconds < ms) { try { if (done()) return true; } catch (InvalidOperationException) { } Thread.Sleep(20); }
         return done();
     }
+
+    /// <summary>
+    /// Whether the screen shows a bright pixel in the rectangle: an empty window shows none.
+    /// </summary>
+    public static bool Lit(Rectangle r)
+    {
+        r.Intersect(Screen);
+        using (var shot = new Bitmap(r.Width, r.Height))
+        {
+            using (var g = Graphics.FromImage(shot)) g.CopyFromScreen(r.Location, Point.Empty, r.Size);
+            for (int y = 0; y < r.Height; y++)
+                for (int x = 0; x < r.Width; x++) { Color c = shot.GetPixel(x, y); if (c.R + c.G + c.B > 60) return true; }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Whether the form shows its picture on the screen where it lies.
+    /// </summary>
+    public static bool Shows(Form f) { return Lit(On(f, () => f.Bounds)); }
 
     public static Rectangle Screen { get { return System.Windows.Forms.Screen.PrimaryScreen.Bounds; } }
 }

@@ -16,7 +16,7 @@ public class NativeTests : IDisposable
         Assert.True(Desk.Until(() => (window = Win.BiggestWindow(game.Id)) != IntPtr.Zero));
     }
 
-    public void Dispose() { game.Kill(); game.WaitForExit(); }
+    public void Dispose() { Desk.Away(); game.Kill(); game.WaitForExit(); }
 
     [Fact]
     public void WindowHelpersAnswerForTheGameWindow()
@@ -50,7 +50,7 @@ public class NativeTests : IDisposable
             cover.StartInfo = new ProcessStartInfo("xlogo", "-geometry 100x100+750+150") { UseShellExecute = false };
             cover.Start();
             try { Assert.True(Desk.Until(() => Win.NeedsRaise(window))); }
-            finally { cover.Kill(); cover.WaitForExit(); }
+            finally { Desk.Away(); cover.Kill(); cover.WaitForExit(); }
         }
     }
 

@@ -58,15 +58,17 @@ public class WindowTests
 
         Desk.Xdo("mousemove 620 315");
         Assert.True(Desk.Until(() => host.Showing));
+        Assert.True(Desk.Until(() => Desk.Shows(Application.OpenForms.OfType<VolumePill>().First(v => v.Visible))), "the pill shows its picture");
         // The pill is centred under the button: 620 - 98 = 522, its track from 568 to 668.
         Desk.Drag(new Point(580, 372), new Point(650, 372));
         Assert.True(Desk.Until(() => host.Changed));
         Assert.InRange(host.Value, 0.78, 0.86);
 
         Desk.Xdo("mousemove 490 315");
-        Assert.True(Desk.Until(() => Application.OpenForms.OfType<HintCard>().Any(h => h.Visible)));
+        Assert.True(Desk.Until(() => Desk.Shows(Application.OpenForms.OfType<HintCard>().First(h => h.Visible))), "the hint card shows its picture");
         Desk.Xdo("mousemove 340 315");
         Assert.True(Desk.Until(() => host.PillHandle != IntPtr.Zero));
+        Assert.True(Desk.Until(() => Desk.Shows((Form)Control.FromHandle(host.PillHandle))), "the panel shows its picture");
         Assert.True(Desk.Until(() => !host.Showing));
         host.Suspended = true;
         Assert.True(Desk.Until(() => host.PillHandle == IntPtr.Zero));
@@ -90,6 +92,8 @@ public class WindowTests
         Assert.True(Desk.Until(() => changed == 1));
         Assert.Equal(top - s.Height / 10, band.BandTopS);
         Assert.Equal(45, band.Percent);
+        // The band's inside, between the moved edge and the bottom handles, keeps no copy of them.
+        Assert.True(Desk.Until(() => !Desk.Lit(new Rectangle(s.Left + s.Width / 2, band.BandTopS + 40, 1, s.Bottom - band.BandTopS - 60))), "handle copies left in the band");
         // Past the panel's clamp the edge stops at MinTop.
         Desk.Drag(new Point(s.Left + 60, band.BandTopS), new Point(s.Left + 60, s.Top + 5));
         Assert.True(Desk.Until(() => changed == 2));

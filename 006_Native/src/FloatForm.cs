@@ -2,8 +2,9 @@
  * The base of the floating windows: a borderless, topmost form that stays out of the taskbar and
  * shows without taking focus. A subclass paints its whole surface into a bitmap and hands it to
  * Present, which places the window with the bitmap's size, keeps a copy and paints that copy at
- * the given whole-window alpha. With PerPixelAlpha, fully transparent pixels take the transparency
- * key, so they drop out where the window manager honours it; elsewhere they show dark.
+ * the given whole-window alpha, straight onto a shown window and again each time it shows. With
+ * PerPixelAlpha, fully transparent pixels take the transparency key, so they drop out where the
+ * window manager honours it; elsewhere they show dark.
  */
 using System;
 using System.Drawing;
@@ -68,9 +69,16 @@ public class FloatForm : Form
         if (old != null) old.Dispose();
         Bounds = new Rectangle(x, y, bitmap.Width, bitmap.Height);
         SetAlpha(alpha);
-        // Drawn straight onto a shown window; a hidden one paints it when it shows.
-        if (Visible) using (Graphics g = CreateGraphics()) g.DrawImageUnscaled(picture, 0, 0);
+        // Drawn straight onto a shown window, over a clear ground as in OnPaint, so its transparent
+        // pixels keep nothing of the old picture; a hidden one paints it when it shows.
+        if (Visible) using (Graphics g = CreateGraphics()) { g.Clear(BackColor); g.DrawImageUnscaled(picture, 0, 0); }
     }
+
+    /// <summary>
+    /// Asks for a paint each time the window shows, since under Mono the first one is sometimes
+    /// never delivered.
+    /// </summary>
+    protected override void OnVisibleChanged(EventArgs e) { base.OnVisibleChanged(e); if (Visible) Invalidate(); }
 
     public void SetAlpha(byte alpha) { Opacity = alpha / 255.0; }
 

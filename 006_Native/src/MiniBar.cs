@@ -56,7 +56,7 @@ public class MiniBar : Form
         Band.ResetClicked += (s, e) => { Host.StoryHeight = 35; PlaceBand(); };
         Band.DoneClicked += (s, e) => { Band.Hide(); Host.StoryCloseFlag = true; };
         Note.ResetClicked += (s, e) => Size = firstSize;
-        Note.DoneClicked += (s, e) => Note.Hide();
+        Note.DoneClicked += (s, e) => Note.FadeOut();
 
         // No audio player is in these files, so the volume only reaches standard output.
         Host.ApplyToPlayer = false;

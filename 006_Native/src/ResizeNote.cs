@@ -83,6 +83,11 @@ public class ResizeNote : FloatForm {
     /// </summary>
     public void FadeIn() { fadingIn = true; fade.Start(); }
 
+    /// <summary>
+    /// Fades the card out from the current alpha; the fade timer hides it at 0.
+    /// </summary>
+    public void FadeOut() { fadingIn = false; fade.Start(); }
+
     // The card itself: soft shadow, pill, cat avatar, the words, the two
     // meters and the two buttons, all drawn anti-aliased into one bitmap.
     public Bitmap Picture() {
@@ -173,7 +178,8 @@ public class ResizeNote : FloatForm {
         // disposed bitmap.
         if (shown != null) shown.Dispose();
         shown = p;
-        if (!Visible) Show();
+        // A card fading out, or faded out, stays hidden until FadeIn.
+        if (!Visible && fadingIn) Show();
         double lin = alpha / 255.0;
         // At alpha 0 the card sits 12 pixels low, at 128 about 6, and at 255 exactly in place.
         double v = lin * lin * (3 - 2 * lin);           // smoothstep
