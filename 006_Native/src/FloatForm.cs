@@ -69,9 +69,9 @@ public class FloatForm : Form
         if (old != null) old.Dispose();
         Bounds = new Rectangle(x, y, bitmap.Width, bitmap.Height);
         SetAlpha(alpha);
-        // Drawn straight onto a shown window, over a clear ground as in OnPaint, so its transparent
-        // pixels keep nothing of the old picture; a hidden one paints it when it shows.
-        if (Visible) using (Graphics g = CreateGraphics()) { g.Clear(BackColor); g.DrawImageUnscaled(picture, 0, 0); }
+        // Drawn straight onto a shown window by OnPaint, whose clear ground leaves the transparent
+        // pixels nothing of the old picture; a hidden one paints it when it shows.
+        if (Visible) using (Graphics g = CreateGraphics()) OnPaint(new PaintEventArgs(g, ClientRectangle));
     }
 
     /// <summary>
