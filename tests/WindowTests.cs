@@ -158,4 +158,23 @@ public class WindowTests
                 Assert.NotEqual(Enumerable.Range(0, 256).Select(i => play.GetPixel(i % 16, i / 16).A), Enumerable.Range(0, 256).Select(i => stop.GetPixel(i % 16, i / 16).A));
         }
     }
+
+    [Fact]
+    public void BadgeTurnedBackBeforeItsFirstStepKeepsItsState()
+    {
+        RoundButton b = null;
+        Form form = Desk.Start(() => { var f = new Form(); b = new RoundButton { Glyph = "Play", BadgeReserve = "99" }; f.Controls.Add(b); return f; });
+        Func<int> width = () => Desk.On(form, () => b.ResizeContentWidth());
+        int closed = Desk.On(form, () => { IntPtr h = b.Handle; b.Badge = "3"; b.Badge = ""; return b.ResizeContentWidth(); });
+        System.Threading.Thread.Sleep(400);
+        Assert.Equal(closed, width());
+        Desk.On(form, () => b.Badge = "3");
+        Assert.True(Desk.Until(() => width() > closed));
+        System.Threading.Thread.Sleep(300);
+        int open = width();
+        Desk.On(form, () => { b.Badge = ""; b.Badge = "3"; });
+        System.Threading.Thread.Sleep(400);
+        Assert.Equal(open, width());
+        Desk.Close(form);
+    }
 }

@@ -99,6 +99,8 @@ public static class ThaiOcr {
           || !File.Exists(Path.Combine(Path.GetDirectoryName(data), "eng.traineddata"))) {
           Error = "files missing"; return Error;
         }
+        // Libraries left loaded by an earlier attempt that failed part way are released first.
+        Unload();
         leptonica = LoadLibraryEx(Path.Combine(bin, "leptonica-1.82.0.dll"), IntPtr.Zero, 8);
         if (leptonica == IntPtr.Zero) { Error = "leptonica " + Marshal.GetLastWin32Error(); return Error; }
         tesseract = LoadLibraryEx(Path.Combine(bin, "tesseract50.dll"), IntPtr.Zero, 8);

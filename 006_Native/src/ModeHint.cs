@@ -135,11 +135,14 @@ public class ModeHint : FloatForm {
     // Renders one frame of a show to a bitmap without showing the window.
     public Bitmap Frame(System.Drawing.Rectangle screenBounds, int kindOf, System.Drawing.Rectangle[] marked, string first, string second, double ms) {
         // Sets the same fields PlayNow uses, then draws with part 0 at the given moment, so a
-        // caller can get any frame, fade included, without a window.
+        // caller can get any frame, fade included, without a window; a running show's fields are
+        // put back afterwards.
+        int keptKind = kind; System.Drawing.Rectangle[] keptAreas = areas; string kept1 = line1, kept2 = line2; Rectangle keptScreen = screen;
         kind = kindOf; areas = marked ?? new System.Drawing.Rectangle[0];
         line1 = first; line2 = second; screen = screenBounds;
         Bitmap image = PanelPill.Make(screenBounds.Width, screenBounds.Height);
         using (Graphics g = Graphics.FromImage(image)) DrawHint(g, image.Width, image.Height, ms, 0);
+        kind = keptKind; areas = keptAreas; line1 = kept1; line2 = kept2; screen = keptScreen;
         return image;
     }
     /// <summary>

@@ -35,13 +35,15 @@ public class RoundButton : Button
     static int S(int v) { return (int)Math.Round(v * UiScale); }
     /// <summary>
     /// Replaces both static fonts at 7 points times the scale, so key hints and badges grow with
-    /// everything else; a scale of 1.5 gives 10.5-point text.
+    /// everything else; a scale of 1.5 gives 10.5-point text. The replaced fonts are disposed.
     /// </summary>
     public static void SetScale(float scale)
     {
         UiScale = scale;
+        Font oldKey = KeyFont, oldBadge = BadgeFont;
         KeyFont = new Font("Segoe UI", 7f * scale, FontStyle.Bold);
         BadgeFont = new Font("Leelawadee UI", 7f * scale, FontStyle.Bold);
+        oldKey.Dispose(); oldBadge.Dispose();
     }
     static Font KeyFont = new Font("Segoe UI", 7f, FontStyle.Bold);
     static Font BadgeFont = new Font("Leelawadee UI", 7f, FontStyle.Bold);
@@ -118,12 +120,13 @@ public class RoundButton : Button
     /// The badge opens only when the button is enabled and both Badge and BadgeReserve are
     /// non-empty; otherwise it closes. Before the window handle exists, the new state is applied at
     /// once with no animation. Afterwards the timer carries the target in its Tag and BadgeStep
-    /// walks toward it, so a second call mid-animation just retargets the running timer.
+    /// walks toward it, so a second call mid-animation just retargets the running timer, and one
+    /// that finds the badge already in the new state stops it.
     /// </summary>
     public void SyncBadge()
     {
         double target = (Enabled && !String.IsNullOrEmpty(badge) && !String.IsNullOrEmpty(BadgeReserve)) ? 1 : 0;
-        if (Math.Abs(target - badgeOpen) < 0.001) return;
+        if (Math.Abs(target - badgeOpen) < 0.001) { if (badgeTimer != null) badgeTimer.Stop(); return; }
         if (!IsHandleCreated) { badgeOpen = target; return; }
         if (badgeTimer == null)
         {
@@ -743,6 +746,7 @@ public class RoundButton : Button
             }
         }
         g.Clip = old;
+        old.Dispose();
         using (Pen edge = new Pen(Color.FromArgb(120, 128, 128, 128)))
             g.DrawRectangle(edge, f.X, f.Y, f.Width, f.Height);
     }

@@ -1092,6 +1092,7 @@ public class TogglePill : FloatForm
             using (Font boldBold = new Font("Leelawadee UI", 9.5f, FontStyle.Bold, GraphicsUnit.Point))
                 g.DrawString("✕  ไม่เหมาะกับเกมที่ซับขึ้นไว (รอ AI ตอบทีละประโยค)", boldBold, red, aiNote, sfC);
         }
+        sfL.Dispose(); sfC.Dispose();
     }
     /// <summary>
     /// A 6.5 s loop with two phases. First a scan line sweeps and dashed boxes mark the three game

@@ -23,12 +23,14 @@ public class RoundButton : Button {
     public static float UiScale = 1f;                      // applied by SetScale()
     /// <summary>
     /// Replaces the two shared fonts, so hint and badge widths measured after this call use the new
-    /// size.
+    /// size. The replaced fonts are disposed.
     /// </summary>
     public static void SetScale(float scale) {
         UiScale = scale;
+        Font oldKey = KeyFont, oldBadge = BadgeFont;
         KeyFont = new Font("Segoe UI", 6.5f * scale, FontStyle.Bold);
         BadgeFont = new Font("Leelawadee UI", 7f * scale, FontStyle.Bold);
+        oldKey.Dispose(); oldBadge.Dispose();
     }
     /// <summary>
     /// Scales a design-pixel value to the current UI scale and rounds it. At UiScale 1.25, S(16) is
@@ -582,6 +584,7 @@ public class RoundButton : Button {
         }
         // The clip is restored before the border so the full outline is drawn.
         g.Clip = prev;
+        prev.Dispose();
         // thin border so white stripes and the charcoal page stay distinct
         using (Pen edge = new Pen(Color.FromArgb(120, 128, 128, 128), 1f))
             g.DrawRectangle(edge, f.X, f.Y, f.Width, f.Height);
