@@ -165,7 +165,8 @@ public class WindowTests
         RoundButton b = null;
         Form form = Desk.Start(() => { var f = new Form(); b = new RoundButton { Glyph = "Play", BadgeReserve = "99" }; f.Controls.Add(b); return f; });
         Func<int> width = () => Desk.On(form, () => b.ResizeContentWidth());
-        int closed = Desk.On(form, () => { IntPtr h = b.Handle; b.Badge = "3"; b.Badge = ""; return b.ResizeContentWidth(); });
+        Desk.On(form, () => { IntPtr h = b.Handle; b.Badge = "3"; b.Badge = ""; });
+        int closed = width();
         System.Threading.Thread.Sleep(400);
         Assert.Equal(closed, width());
         Desk.On(form, () => b.Badge = "3");
