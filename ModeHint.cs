@@ -137,12 +137,12 @@ public class ModeHint : FloatForm {
         // Sets the same fields PlayNow uses, then draws with part 0 at the given moment, so a
         // caller can get any frame, fade included, without a window; a running show's fields are
         // put back afterwards.
-        int keptKind = kind; System.Drawing.Rectangle[] keptAreas = areas; string kept1 = line1, kept2 = line2; Rectangle keptScreen = screen;
+        int keptKind = kind; System.Drawing.Rectangle[] keptAreas = areas; string keptLine1 = line1, keptLine2 = line2; Rectangle keptScreen = screen;
         kind = kindOf; areas = marked ?? new System.Drawing.Rectangle[0];
         line1 = first; line2 = second; screen = screenBounds;
         Bitmap image = PanelPill.Make(screenBounds.Width, screenBounds.Height);
         using (Graphics g = Graphics.FromImage(image)) DrawHint(g, image.Width, image.Height, ms, 0);
-        kind = keptKind; areas = keptAreas; line1 = kept1; line2 = kept2; screen = keptScreen;
+        kind = keptKind; areas = keptAreas; line1 = keptLine1; line2 = keptLine2; screen = keptScreen;
         return image;
     }
     /// <summary>

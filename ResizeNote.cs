@@ -194,7 +194,7 @@ public class ResizeNote : FloatForm {
         using (StringFormat sf = new StringFormat {
             Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Center, FormatFlags = StringFormatFlags.NoWrap })
         using (SolidBrush muted = new SolidBrush(Color.FromArgb(255, 160, 164, 176)))
-        using (SolidBrush val2 = new SolidBrush(val == 100 ? Color.FromArgb(255, 200, 204, 214) : orange)) {
+        using (SolidBrush valueBrush = new SolidBrush(val == 100 ? Color.FromArgb(255, 200, 204, 214) : orange)) {
             g.DrawString(label, font, muted, new RectangleF(r.X, r.Y, 34, r.Height), sf);
             float tx = r.X + 36, tw = r.Width - 36 - 38, cy = r.Y + r.Height / 2f;
             // A 100-point span starting at 60: 60 or less is empty, 100 lands at 0.4 on the
@@ -216,7 +216,7 @@ public class ResizeNote : FloatForm {
             float hx = tx + (float)(tw * v);
             g.FillEllipse(Brushes.White, hx - 5.5f, cy - 5.5f, 11, 11);
             using (Pen pen = new Pen(orange, 1.8f)) g.DrawEllipse(pen, hx - 5.5f, cy - 5.5f, 11, 11);
-            g.DrawString(val + "%", font, val2,
+            g.DrawString(val + "%", font, valueBrush,
                 new RectangleF(r.Right - 38, r.Y, 38, r.Height), sc);
         }
     }

@@ -82,14 +82,14 @@ public static class SentenceLibrary
                 int tab = line.IndexOf('\t');
                 if (tab > 0)
                 {
-                    string eN = line.Substring(0, tab).Trim();
+                    string english = line.Substring(0, tab).Trim();
                     string tl = line.Substring(tab + 1).Trim();
-                    NormalizeRecordedPair(ref eN, ref tl);
-                    string k = Key(eN);
+                    NormalizeRecordedPair(ref english, ref tl);
+                    string k = Key(english);
                     if (k.Length >= 3 && tl.Length > 0 && !ex.ContainsKey(k))
                     {
                         ex[k] = tl;
-                        eng[k] = eN;
+                        eng[k] = english;
                         List<string> list;
                         if (!bl.TryGetValue(k.Length, out list))
                         { list = new List<string>(); bl[k.Length] = list; }
@@ -100,14 +100,14 @@ public static class SentenceLibrary
                     en = line.Substring(EnglishLabel.Length).Trim();
                 else if (en != null && line.StartsWith(ThaiLabel, System.StringComparison.Ordinal))
                 {
-                    string eN = en;
+                    string english = en;
                     string tl = line.Substring(ThaiLabel.Length).Trim();
-                    NormalizeRecordedPair(ref eN, ref tl);
-                    string k = Key(eN);
+                    NormalizeRecordedPair(ref english, ref tl);
+                    string k = Key(english);
                     if (k.Length >= 3 && tl.Length > 0 && !ex.ContainsKey(k))
                     {
                         ex[k] = tl;
-                        eng[k] = eN;
+                        eng[k] = english;
                         List<string> list;
                         if (!bl.TryGetValue(k.Length, out list))
                         { list = new List<string>(); bl[k.Length] = list; }
@@ -148,14 +148,14 @@ public static class SentenceLibrary
                 string line = rawLine.TrimStart('\uFEFF').TrimEnd('\r');
                 int tab = line.IndexOf('\t');
                 if (tab <= 0) continue;
-                string eN = line.Substring(0, tab).Trim();
+                string english = line.Substring(0, tab).Trim();
                 string tl = line.Substring(tab + 1).Trim();
-                NormalizeRecordedPair(ref eN, ref tl);
-                string k = Key(eN);
+                NormalizeRecordedPair(ref english, ref tl);
+                string k = Key(english);
                 if (k.Length >= 3 && tl.Length > 0 && !ex.ContainsKey(k))
                 {
                     ex[k] = tl;
-                    eng[k] = eN;
+                    eng[k] = english;
                     List<string> list;
                     if (!bl.TryGetValue(k.Length, out list))
                     { list = new List<string>(); bl[k.Length] = list; }
@@ -374,11 +374,11 @@ public static class SentenceLibrary
         if (exact.Count == 0 || string.IsNullOrEmpty(text)) return null;
         string whole;
         if (exact.TryGetValue(Key(text), out whole)) return whole;
-        string b2, en, th;
-        SplitDialogueLabels(text, out b2, out en, out th);
+        string body, en, th;
+        SplitDialogueLabels(text, out body, out en, out th);
         if (en.Length == 0) return Lookup(text);
-        string bt = LookupBody(b2);
-        if (bt == null) bt = LookupPartial(b2);
+        string bt = LookupBody(body);
+        if (bt == null) bt = LookupPartial(body);
         if (bt != null) return th + bt;
         return LookupBody(text);
     }

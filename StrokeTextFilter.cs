@@ -140,21 +140,21 @@ public static class StrokeTextFilter {
 				}
 			}
 		});
-		int[] N5 = new int[256];
+		int[] windowHist = new int[256];
 		// The window covers rows y-H to y+H. Rows 0 to H are summed in advance, so row y+H is only
 		// added once y is above 0.
 		int H = Math.Max(6, reach * 2);
 		for (int p = 0; p < Math.Min(h, H + 1); p++)
-			for (int k = 0; k < 256; k++) N5[k] += rows[p][k];
+			for (int k = 0; k < 256; k++) windowHist[k] += rows[p][k];
 		for (int y = 0; y < h; y++) {
-			if (y + H < h && y > 0) for (int k = 0; k < 256; k++) N5[k] += rows[y + H][k];
-			if (y - H - 1 >= 0) for (int k = 0; k < 256; k++) N5[k] -= rows[y - H - 1][k];
+			if (y + H < h && y > 0) for (int k = 0; k < 256; k++) windowHist[k] += rows[y + H][k];
+			if (y - H - 1 >= 0) for (int k = 0; k < 256; k++) windowHist[k] -= rows[y - H - 1][k];
 			int total = 0;
-			for (int k = 0; k < 256; k++) total += N5[k];
+			for (int k = 0; k < 256; k++) total += windowHist[k];
 			int low = 255, acc = 0;
 			// `low` is the level that the brightest 10% of stroke pixels in the window reach. With
 			// no stroke pixels, 0 >= 0 holds at once and low stays 255.
-			for (int k = 255; k >= 0; k--) { acc += N5[k]; if (acc * 10 >= total) { low = k; break; } }
+			for (int k = 255; k >= 0; k--) { acc += windowHist[k]; if (acc * 10 >= total) { low = k; break; } }
 			int i2 = y * w;
 			for (int x = 0; x < w; x++, i2++) {
 				int kv = kept[i2];
@@ -183,17 +183,17 @@ public static class StrokeTextFilter {
 			}
 		}
 		for (int y = 0; y < h; y++) {
-			int kept2 = 0, i = y * data.Stride;
+			int aliveCount = 0, i = y * data.Stride;
 			int x = 0, j = i, i2 = y * w;
 			for (; x < w; x++, j += 4, i2++) {
 				// A pixel also survives when strong pixels sit directly above and below it, which
 				// closes one-pixel gaps.
 				bool alive = kept[i2] == 2 || (y > 0 && y < h - 1 && kept[i2 - w] == 2 && kept[i2 + w] == 2);
-				if (alive) kept2++;
+				if (alive) aliveCount++;
 				px[j] = px[j + 1] = px[j + 2] = alive ? (byte)0 : (byte)255;
 				px[j + 3] = 255;
 			}
-			if (kept2 * 100 > w * 55)
+			if (aliveCount * 100 > w * 55)
 				for (int z = i; z < i + w * 4; z++) px[z] = 255;
 		}
 		Marshal.Copy(px, 0, data.Scan0, px.Length);

@@ -256,9 +256,9 @@ public static class ThaiOcr {
         var words = new List<ThaiWord>();
         var collected = new List<string>();
         do {
-          IntPtr llw = utf8(it, 3);
-          string tok = Utf8(llw).Trim();
-          if (llw != IntPtr.Zero) { deleteText(llw); }
+          IntPtr text = utf8(it, 3);
+          string tok = Utf8(text).Trim();
+          if (text != IntPtr.Zero) { deleteText(text); }
           int left, top, right, bottom;
           if (tok.Length > 0 && box(pageIt, 3, out left, out top, out right, out bottom) != 0) {
             words.Add(new ThaiWord { Text = tok,
