@@ -616,7 +616,7 @@ public class TogglePill : FloatForm
                 {
                     using (GraphicsPath p = PanelPill.Round(r, 14))
                     {
-                        using (SolidBrush fill = new SolidBrush(on ? Color.FromArgb(255, 33, 24, 15) : hovered ? Color.FromArgb(255, 36, 36, 40) : Color.FromArgb(255, LabH, LabH, 29)))
+                        using (SolidBrush fill = new SolidBrush(on ? Color.FromArgb(255, 33, 24, 15) : hovered ? Color.FromArgb(255, 36, 36, 40) : Color.FromArgb(255, 26, 26, 29)))
                             g.FillPath(fill, p);
                         using (Pen rim = new Pen(on ? orange : Color.FromArgb(255, 56, 58, 66), on ? 1.6f : 1))
                             g.DrawPath(rim, p);
@@ -649,7 +649,7 @@ public class TogglePill : FloatForm
                     bool aiRow = i == 5;
                     using (GraphicsPath p = PanelPill.Round(r, 14))
                     {
-                        using (SolidBrush fill = new SolidBrush(aiRow ? Color.FromArgb(255, hovered ? 20 : 16, hovered ? 34 : 28, hovered ? 48 : 38) : hovered ? Color.FromArgb(255, 36, 36, 40) : Color.FromArgb(255, LabH, LabH, 29)))
+                        using (SolidBrush fill = new SolidBrush(aiRow ? Color.FromArgb(255, hovered ? 20 : 16, hovered ? 34 : 28, hovered ? 48 : 38) : hovered ? Color.FromArgb(255, 36, 36, 40) : Color.FromArgb(255, 26, 26, 29)))
                             g.FillPath(fill, p);
                         using (Pen rim = new Pen(aiRow ? Color.FromArgb(255, 31, 58, 82) : Color.FromArgb(255, 44, 44, 50), 1))
                             g.DrawPath(rim, p);
@@ -673,17 +673,17 @@ public class TogglePill : FloatForm
                         {
                             float tw = g.MeasureString(sp, f, 300, pf).Width;
                             // Right-aligns the speed label 12 px left of the switch, which starts
-                            // at r.Right - 52. MaxFrames is 12 and is used here as a pixel margin.
+                            // at r.Right - 52.
                             // On the AI row the label moves a further 28 px left to clear the cog.
-                            float x = r.Right - MaxFrames - 40 - MaxFrames - tw - (aiRow ? 28 : 0);
+                            float x = r.Right - 12 - 40 - 12 - tw - (aiRow ? 28 : 0);
                             g.DrawString(sp, f, tb, new RectangleF(x, ly - 10, tw + 8, 20), sfL);
                         }
                     if (i == 7)
                         DrawHistChips(g, r, ly, pill, sfC);
                     else
-                        Switch(g, r.Right - MaxFrames - 40, ly - 11, on);
+                        Switch(g, r.Right - 12 - 40, ly - 11, on);
                     // the AI row also gets a cog beside its switch
-                    if (aiRow) Gear(g, r.Right - MaxFrames - 40 - 22, ly, 9, hoverRow == 5 ? Color.White : Color.FromArgb(255, 170, 174, 186));
+                    if (aiRow) Gear(g, r.Right - 12 - 40 - 22, ly, 9, hoverRow == 5 ? Color.White : Color.FromArgb(255, 170, 174, 186));
                 }
             }
 
@@ -704,14 +704,14 @@ public class TogglePill : FloatForm
             if (LensOn)
             {
                 // Up to MaxFrames spots to read + the add row
-                int lshow = LensListed() + (LensListed() < MaxFrames ? 1 : 0);
+                int spotRows = LensListed() + (LensListed() < MaxFrames ? 1 : 0);
                 // Each spot row is 30 px tall on a 34 px pitch from SubStart. It spans x = 26 to
                 // 414, which puts its remove X at 386 to 406; Hit's x >= 384 test is built around
                 // that position.
-                for (int j = 0; j < lshow; j++)
+                for (int j = 0; j < spotRows; j++)
                 {
                     int ty = SubStart() + j * SubH;
-                    Rectangle tr = new Rectangle(LabH, ty + 2, W - 52, 30);
+                    Rectangle tr = new Rectangle(26, ty + 2, W - 52, 30);
                     bool added = j < LensListed();
                     bool sHover = hoverRow == 6 && hoverSub == j;
                     using (GraphicsPath tp = PanelPill.Round(tr, 14))
@@ -759,7 +759,7 @@ public class TogglePill : FloatForm
                 for (int i = 0; i < 2; i++)
                 {
                     int ty = SubStart() + i * SubH;
-                    Rectangle tr = new Rectangle(LabH, ty + 2, W - 52, 30);
+                    Rectangle tr = new Rectangle(26, ty + 2, W - 52, 30);
                     bool pickStyle = WholeStyle == i;
                     bool sHover = hoverRow == 1 && hoverSub == i;
                     using (GraphicsPath tp = PanelPill.Round(tr, 14))
@@ -784,7 +784,7 @@ public class TogglePill : FloatForm
             for (int si = 0; si < show; si++)
             {
                 int ty = SubStart() + si * SubH;
-                Rectangle tr = new Rectangle(LabH, ty + 2, W - 52, 30);
+                Rectangle tr = new Rectangle(26, ty + 2, W - 52, 30);
                 bool added = si < Listed();
                 bool sHover = hoverRow == 2 && hoverSub == si;
                 using (GraphicsPath tp = PanelPill.Round(tr, 14))
@@ -888,7 +888,7 @@ public class TogglePill : FloatForm
         string[] names = { "ปิด", "1", "2", "3" };
         for (int n = 0; n < 4; n++)
         {
-            RectangleF cell = new RectangleF(x0 + n * SubH, mid - 12, 30, 24);
+            RectangleF cell = new RectangleF(x0 + n * 34, mid - 12, 30, 24);
             bool on = HistoryCount == n;
             using (GraphicsPath p = PanelPill.Round(cell, 9))
             {
@@ -928,7 +928,7 @@ public class TogglePill : FloatForm
         using (StringFormat sf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center, FormatFlags = StringFormatFlags.NoWrap })
         {
             double inT = Math.Min(1.0, q / 0.25);
-            RectangleF cap = new RectangleF(pn.Left + 40, pn.Bottom - SubH, pn.Width - 80, 26);
+            RectangleF cap = new RectangleF(pn.Left + 40, pn.Bottom - 34, pn.Width - 80, 26);
             using (GraphicsPath bp = PanelPill.Round(cap, 10))
             using (SolidBrush fill = new SolidBrush(Color.FromArgb((int)(225 * inT), 8, 8, 10)))
                 g.FillPath(fill, bp);
@@ -1011,9 +1011,9 @@ public class TogglePill : FloatForm
         StringFormat sfC = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center, FormatFlags = StringFormatFlags.NoWrap };
 
         // The source card: the original English line
-        Rectangle card = new Rectangle(16, HelpH, 340, 40);
+        Rectangle card = new Rectangle(16, 42, 340, 40);
         using (GraphicsPath p = PanelPill.Round(card, 12))
-        using (LinearGradientBrush fill = new LinearGradientBrush(card, Color.FromArgb(255, 38, HelpH, 56), Color.FromArgb(255, LabH, 28, 38), 90))
+        using (LinearGradientBrush fill = new LinearGradientBrush(card, Color.FromArgb(255, 38, 42, 56), Color.FromArgb(255, 26, 28, 38), 90))
             g.FillPath(fill, p);
         using (Pen edge = new Pen(Color.FromArgb(255, 62, 68, 88), 1))
         using (GraphicsPath p = PanelPill.Round(card, 12))
@@ -1035,7 +1035,7 @@ public class TogglePill : FloatForm
         {
             // Rows are 36 px tall on a 42 px pitch from y = 102, so the fifth row ends at 102 + 4
             // * 42 + 36 = 306, just above the captions at 316.
-            const int rowsTop = 102, h = HelpH;
+            const int rowsTop = 102, h = 42;
             for (int i = 0; i < 5; i++)
             {
                 int rowTop = rowsTop + i * h;
@@ -1083,9 +1083,9 @@ public class TogglePill : FloatForm
             g.DrawString("ประโยคเดียวกัน เล่าได้หลายสไตล์ตามที่เลือก", muted, pale, new RectangleF(18, 316, 336, 22), sfL);
             g.DrawString("★ กดรูปเฟือง เลือกสไตล์ หรือฝึกคำของแต่ละสไตล์เอง", bold, accent, new RectangleF(18, 338, 336, 22), sfL);
             // caution note: unsuited to fast subtitles, the AI answers one sentence at a time
-            Rectangle aiNote = new Rectangle(16, 368, 340, HelpH - 10);
+            Rectangle aiNote = new Rectangle(16, 368, 340, 32);
             using (GraphicsPath p = PanelPill.Round(aiNote, 16))
-            using (SolidBrush fill = new SolidBrush(Color.FromArgb(255, 52, LabH, 30))) g.FillPath(fill, p);
+            using (SolidBrush fill = new SolidBrush(Color.FromArgb(255, 52, 26, 30))) g.FillPath(fill, p);
             using (Pen rim = new Pen(Color.FromArgb(255, 140, 58, 62), 1.2f))
             using (GraphicsPath p = PanelPill.Round(aiNote, 16))
                 g.DrawPath(rim, p);
@@ -1242,7 +1242,7 @@ public class TogglePill : FloatForm
         Color green = Color.FromArgb(255, 125, 224, 160);
         Color blue = Color.FromArgb(255, 90, 160, 255);
 
-        Rectangle scene = new Rectangle(16, HelpH, 340, 84);
+        Rectangle scene = new Rectangle(16, 42, 340, 84);
         GraphicsState outer = g.Save();
         using (GraphicsPath wall = PanelPill.Round(scene, 12))
         {
@@ -1340,12 +1340,12 @@ public class TogglePill : FloatForm
     {
         string[] parts = AiBlock.Split(new char[] { '\n' }, 2);
         Color alert = Color.FromArgb(255, 255, 196, 60);
-        using (SolidBrush fill = new SolidBrush(Color.FromArgb(40, alert))) g.FillEllipse(fill, 16, LabH + 20, SubH, SubH);
-        using (Pen ring = new Pen(Color.FromArgb(170, alert), 1.6f)) g.DrawEllipse(ring, 16, LabH + 20, SubH, SubH);
+        using (SolidBrush fill = new SolidBrush(Color.FromArgb(40, alert))) g.FillEllipse(fill, 16, 46, 34, 34);
+        using (Pen ring = new Pen(Color.FromArgb(170, alert), 1.6f)) g.DrawEllipse(ring, 16, 46, 34, 34);
         using (Font glyph = new Font("Leelawadee UI", 14f, FontStyle.Bold, GraphicsUnit.Point))
         using (SolidBrush b = new SolidBrush(alert))
         using (StringFormat sf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
-            g.DrawString("!", glyph, b, new RectangleF(16, LabH + 20, SubH, SubH), sf);
+            g.DrawString("!", glyph, b, new RectangleF(16, 46, 34, 34), sf);
         using (Font head = new Font("Leelawadee UI", 9.5f, FontStyle.Bold, GraphicsUnit.Point))
         using (Font body = new Font("Leelawadee UI", 8.5f, FontStyle.Regular, GraphicsUnit.Point))
         using (SolidBrush w = new SolidBrush(Color.White))
@@ -1589,9 +1589,9 @@ public class TogglePill : FloatForm
         {
             if (i == 0)
             {   // mode 1: full-width strip at the very bottom, left to right
-                Rectangle stripRect2 = new Rectangle(scene.Left + 14, scene.Bottom - 26, scene.Width - 28, 18);
-                DemoSubtitle(g, stripRect2, 255);
-                Rectangle hr = Rectangle.Inflate(stripRect2, 4, 4);
+                Rectangle stripRect = new Rectangle(scene.Left + 14, scene.Bottom - 26, scene.Width - 28, 18);
+                DemoSubtitle(g, stripRect, 255);
+                Rectangle hr = Rectangle.Inflate(stripRect, 4, 4);
                 using (GraphicsPath rp = PanelPill.Round(hr, 9))
                 using (Pen pen = new Pen(Color.FromArgb((int)(255 * a), accent), 2.5f))
                     g.DrawPath(pen, rp);
@@ -1806,9 +1806,9 @@ public class TogglePill : FloatForm
             // and x 376 to 401 raises it by 5 (maximum 60). From 35, a click on the lower button
             // gives 30. Clicks outside both buttons, or at a limit, change nothing and raise
             // nothing.
-            const int x0r = 414; int nh = StoryHeight;
-            if (x >= x0r - 66 && x < x0r - 40) nh = Math.Max(15, StoryHeight - 5);
-            else if (x >= x0r - 38 && x < x0r - 12) nh = Math.Min(60, StoryHeight + 5);
+            const int rowRight = 414; int nh = StoryHeight;
+            if (x >= rowRight - 66 && x < rowRight - 40) nh = Math.Max(15, StoryHeight - 5);
+            else if (x >= rowRight - 38 && x < rowRight - 12) nh = Math.Min(60, StoryHeight + 5);
             if (nh != StoryHeight)
             {
                 StoryHeight = nh;
@@ -1869,10 +1869,10 @@ public class TogglePill : FloatForm
             // Same x0 = 282 and 34 px pitch as DrawHistChips. For example, x = 320 gives ci = 1
             // with an offset of 4 px, which selects chip 1. x = 313 gives ci = 0 with an offset of
             // 31 px, which is in the gap between chips and is ignored.
-            int x0 = r.Right - 12 - 120 - 12, ci = (x - x0) / SubH;
+            int x0 = r.Right - 12 - 120 - 12, ci = (x - x0) / 34;
             // Checking x >= x0 matters because integer division rounds toward zero, so points a
             // little left of x0 would otherwise compute ci = 0.
-            if (x >= x0 && ci >= 0 && ci <= 3 && x - x0 - ci * SubH <= 30 && HistoryCount != ci)
+            if (x >= x0 && ci >= 0 && ci <= 3 && x - x0 - ci * 34 <= 30 && HistoryCount != ci)
             {
                 HistoryCount = ci;
                 Render();
