@@ -81,7 +81,7 @@ public class GiftClip : System.Windows.Forms.Form
             if (!opened || !media.NaturalDuration.HasTimeSpan) return;
             double t = life.ElapsedMilliseconds - openedAt;
             if (t < IN_MS) {                                        // quick fade in
-                double a = t / (double)IN_MS;
+                double a = t / IN_MS;
                 Opacity = a;
                 media.Volume = a;
             } else if (!inDone) {

@@ -428,7 +428,7 @@ public class RoundButton : Button
         float inset = PulseStrength > 1.2 ? 3f : 0.5f;
         RectangleF r = new RectangleF(inset, inset, Width - 2 * inset - 0.5f, Height - 2 * inset - 0.5f);
         float rr = PulseStrength > 1.2 ? Math.Min(r.Height, r.Width) / 2f
-            : Math.Max(2f, Math.Min((float)Radius, Math.Min(r.Height, r.Width) / 2f - 1));
+            : Math.Max(2f, Math.Min(Radius, Math.Min(r.Height, r.Width) / 2f - 1));
         using (GraphicsPath path = new GraphicsPath())
         {
             // Four quarter arcs run clockwise from the top-left corner; CloseFigure joins them
