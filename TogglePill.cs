@@ -1271,21 +1271,21 @@ public class TogglePill : FloatForm
         // reveal begins.
         double sel = ease.Invoke(seg.Invoke(t, 0.00, 0.10));
         double drag = ease.Invoke(seg.Invoke(t, 0.12, 0.22));
-        double reveal = ease.Invoke(seg.Invoke(t, 0.42, 0.50));
-        double by = ease.Invoke(seg.Invoke(t, 0.54, 0.62));
+        double revealFirst = ease.Invoke(seg.Invoke(t, 0.42, 0.50));
+        double revealSecond = ease.Invoke(seg.Invoke(t, 0.54, 0.62));
         double gone = 1 - ease.Invoke(seg.Invoke(t, 0.90, 0.98));
         using (StringFormat fmt = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center, FormatFlags = StringFormatFlags.NoWrap })
         {
-            using (Font a1 = new Font("Segoe Script", 12f, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Point))
-            using (Font a2 = new Font("Georgia", 12.5f, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Point))
+            using (Font scriptFont = new Font("Segoe Script", 12f, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Point))
+            using (Font serifFont = new Font("Georgia", 12.5f, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Point))
             {
-                DemoText(g, "Th3 R!ng 0f Sh@d0ws", a1, first, fmt, 1 - reveal);
-                DemoText(g, "~ S1lv3r  Qu3st ~", a2, second, fmt, 1 - by);
+                DemoText(g, "Th3 R!ng 0f Sh@d0ws", scriptFont, first, fmt, 1 - revealFirst);
+                DemoText(g, "~ S1lv3r  Qu3st ~", serifFont, second, fmt, 1 - revealSecond);
             }
             using (Font th = new Font("Leelawadee UI", 11.5f, FontStyle.Bold, GraphicsUnit.Point))
             {
-                DemoThaiBox(g, first, th, fmt, "แหวนแห่งเงามืด", reveal * gone, green);
-                DemoThaiBox(g, second, th, fmt, "ภารกิจเงินยวง", by * gone, green);
+                DemoThaiBox(g, first, th, fmt, "แหวนแห่งเงามืด", revealFirst * gone, green);
+                DemoThaiBox(g, second, th, fmt, "ภารกิจเงินยวง", revealSecond * gone, green);
             }
             using (Pen pa = new Pen(Color.FromArgb((int)(255 * sel * gone), orange), 1.8f) { DashStyle = DashStyle.Dash })
             using (Pen pb = new Pen(Color.FromArgb((int)(255 * drag * gone), blue), 1.8f) { DashStyle = DashStyle.Dash })
@@ -1473,13 +1473,13 @@ public class TogglePill : FloatForm
         Switch(g, panel.Right - 48, panel.Top + 6, i == 3 ? include : true);
         using (Font title = new Font("Leelawadee UI", 9.5f, FontStyle.Bold, GraphicsUnit.Point))
         using (Font cap = new Font("Leelawadee UI", 8.5f, FontStyle.Regular, GraphicsUnit.Point))
-        using (StringFormat az1 = new StringFormat(StringFormat.GenericTypographic) { FormatFlags = StringFormatFlags.MeasureTrailingSpaces | StringFormatFlags.NoWrap })
+        using (StringFormat typographic = new StringFormat(StringFormat.GenericTypographic) { FormatFlags = StringFormatFlags.MeasureTrailingSpaces | StringFormatFlags.NoWrap })
         {
             if (i == 3)
             {   // written caption as it really lands: some lines show "name:", some don't
                 string name = "Lucia: ", text = "ไปกันเถอะ";
-                float namew = g.MeasureString(name, title, 1000, az1).Width;
-                float tw = g.MeasureString(text, title, 1000, az1).Width;
+                float namew = g.MeasureString(name, title, 1000, typographic).Width;
+                float tw = g.MeasureString(text, title, 1000, typographic).Width;
                 // As the name fades, its width is taken out of the caption, so the centred text
                 // slides left to close the gap. At a = 0.5 half of the name's width remains.
                 float capw = namew * (float)(1 - a) + tw;
@@ -1491,8 +1491,8 @@ public class TogglePill : FloatForm
                 using (SolidBrush boxcolor = new SolidBrush(Color.FromArgb(215, 8, 8, 10))) g.FillPath(boxcolor, p);
                 if (a < 0.98)
                     using (SolidBrush o = new SolidBrush(Color.FromArgb((int)(255 * (1 - a)), orange)))
-                        g.DrawString(name, title, o, bx, by, az1);
-                g.DrawString(text, title, Brushes.White, bx + namew * (float)(1 - a), by, az1);
+                        g.DrawString(name, title, o, bx, by, typographic);
+                g.DrawString(text, title, Brushes.White, bx + namew * (float)(1 - a), by, typographic);
             }
             else
             {   // a long line types itself out, then its translation tab shows under it
@@ -1503,9 +1503,9 @@ public class TogglePill : FloatForm
                 // Characters revealed so far: the line types out over 2 s starting at 0.05 s, so
                 // at lt = 1.05 s half of the sentence is visible.
                 int reveal = (int)Math.Round(en.Length * typed);
-                using (StringFormat az2 = new StringFormat(StringFormat.GenericTypographic) { FormatFlags = 0 })
+                using (StringFormat wrapping = new StringFormat(StringFormat.GenericTypographic) { FormatFlags = 0 })
                 {
-                    g.DrawString(en.Substring(0, reveal), cap, Brushes.White, new RectangleF(panel.Left + 10, panel.Top + 3, panel.Width - 76, 30), az2);
+                    g.DrawString(en.Substring(0, reveal), cap, Brushes.White, new RectangleF(panel.Left + 10, panel.Top + 3, panel.Width - 76, 30), wrapping);
                     // The tab fades in only after typing is complete, from 2.2 s, and fades out
                     // from 3.9 s within the 4.2 s loop.
                     double tIn = typed >= 1.0 ? ease((lt - 2.2) / 0.25) * (1 - ease((lt - 3.9) / 0.3)) : 0;
@@ -1518,9 +1518,9 @@ public class TogglePill : FloatForm
                         using (GraphicsPath tp = PanelPill.Round(tab, 12))
                             g.DrawPath(tr, tp);
                         using (SolidBrush tc = new SolidBrush(Color.FromArgb((int)(255 * tIn), 36, 22, 8)))
-                        using (StringFormat aztf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
+                        using (StringFormat tabFormat = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
                         using (Font tf = new Font("Leelawadee UI", 8f, FontStyle.Bold, GraphicsUnit.Point))
-                            g.DrawString(th, tf, tc, RectangleF.Inflate(tab, -6, -2), aztf);
+                            g.DrawString(th, tf, tc, RectangleF.Inflate(tab, -6, -2), tabFormat);
                     }
                 }
             }
@@ -1585,7 +1585,7 @@ public class TogglePill : FloatForm
             g.DrawString(mode, capsl, capb, scene.Left + 10, scene.Top + 5);
 
         using (Font f = new Font("Leelawadee UI", 9f, FontStyle.Bold, GraphicsUnit.Point))
-        using (StringFormat az = new StringFormat(StringFormat.GenericTypographic) { FormatFlags = StringFormatFlags.NoWrap })
+        using (StringFormat typographic = new StringFormat(StringFormat.GenericTypographic) { FormatFlags = StringFormatFlags.NoWrap })
         {
             if (i == 0)
             {   // mode 1: full-width strip at the very bottom, left to right
@@ -1602,7 +1602,7 @@ public class TogglePill : FloatForm
                 {
                     double tIn = ease((t - 1.5) / 0.25) * (1 - ease((t - 2.3) / 0.3));
                     Rectangle th = new Rectangle(scene.Right - 14 - 96, scene.Top + 26, 96, 22);
-                    DemoThai(g, th, f, az, tIn);
+                    DemoThai(g, th, f, typographic, tIn);
                 }
             }
             else if (i == 1)
